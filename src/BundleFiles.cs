@@ -13,12 +13,12 @@ internal static class BundleFiles
     {
         Items = new string[][]
         {
-            new[] { "TordaTra-Chat.exe", "5ecbaa1454a2afa81e53cbf749e77a3c40900af3ebae3e234bfc24fa7e8e6b0f" },
-            new[] { "TordaTra-Worker.exe", "25273e872ef5ff7648907fbb8ce73463e7388bec67f2f75aae6752672bfd4848" },
+            new[] { "TordaTra-Chat.exe", "5ae6fa0c4a44201d8d63c334e2f0ed4be8693fd00b0e5d96ba039f08209cfd08" },
+            new[] { "TordaTra-Worker.exe", "a82244e81c3db702b631069db28f36d281764d317c639f11af7cc9e53b5ea455" },
             new[] { "Microsoft.Web.WebView2.Core.dll", "e6f54c8ce208e3797c427d01ad671b47cb25abc85604753d6ec2546d0ffef550" },
             new[] { "Microsoft.Web.WebView2.WinForms.dll", "cc3d2937c350a4f5e20399855bcab4fe695a395308feb2ed67394faa6a1ae849" },
             new[] { "WebView2Loader.dll", "c66e4a92fdc7a216118e43b7a5024ea2200e8c43f9310bf20d96a0084f82c5bc" },
-            new[] { "tordatra.ico", "0f63135b0c47d165ec9840bddb687e993457fdba5484112303b50a6d0680f71a" }
+            new[] { "tordatra.ico", "4f95413ff334f6a666274b8cbe999de308d5913535e0e2b65e3fb8b86741e162" }
         };
     }
 }
