@@ -87,7 +87,7 @@ internal static class BundleInstaller
 
     static void Shortcut(string name, string target, string root)
     {
-        object shell = Activator.CreateInstance(Type.GetTypeFromProgID("WScript.Shell"));
+        object shell = Microsoft.VisualBasic.Interaction.CreateObject("WScript.Shell");
         object link = null;
         try
         {
@@ -99,8 +99,8 @@ internal static class BundleInstaller
         finally
         {
             // Releases both COM objects even when a property set or Save throws.
-            if (link != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(link);
-            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(shell);
+            if (link != null && System.Runtime.InteropServices.Marshal.IsComObject(link)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(link);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(shell)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(shell);
         }
     }
 
