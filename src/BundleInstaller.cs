@@ -34,10 +34,19 @@ internal static class BundleInstaller
         {
             using (Process p = Process.GetProcessById(parent))
             {
-                // A different start time means the id was reused by another process, so the parent
-                // is already gone.
-                if (p.StartTime.ToUniversalTime().Ticks != ticks) return true;
-                return p.WaitForExit(timeoutMs);
+                // A start time more than a second away means the id was reused by another process,
+                // so the parent is already gone. Mono derives start times from the uptime clock, so
+                // two processes reading the same start time differ by some milliseconds.
+                if (Math.Abs(p.StartTime.ToUniversalTime().Ticks - ticks) > TimeSpan.TicksPerSecond) return true;
+                // Mono's WaitForExit returns at once for a process that it did not start, so poll
+                // HasExited until the timeout runs out.
+                Stopwatch waited = Stopwatch.StartNew();
+                while (!p.HasExited)
+                {
+                    if (waited.ElapsedMilliseconds >= timeoutMs) return false;
+                    System.Threading.Thread.Sleep(50);
+                }
+                return true;
             }
         }
         catch (ArgumentException) { return true; }
