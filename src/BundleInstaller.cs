@@ -139,7 +139,7 @@ internal static class BundleInstaller
         {
             // The folder name pairs Version and BuildId, so each build installs beside others and
             // never overwrites them.
-            string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TordaTra", "desktop-preview", "0.3.0.1-d273660aaa68dc8c");
+            string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TordaTra", "desktop-preview", BundleFiles.Version + "-" + BundleFiles.BuildId);
             Extract(root);
             Shortcut("TordaTra Chat Preview", Path.Combine(root, "TordaTra-Chat.exe"), root);
             Shortcut("TordaTra Compute Preview", Path.Combine(root, "TordaTra-Worker.exe"), root);
