@@ -100,10 +100,10 @@ internal static class BundleInstaller
         object link = null;
         try
         {
-            link = shell.GetType().InvokeMember("CreateShortcut", System.Reflection.BindingFlags.InvokeMethod, null, shell, new object[] { Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), name + ".lnk") });
+            link = shell.GetType().InvokeMember("CreateShortcut", BindingFlags.InvokeMethod, null, shell, new object[] { Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), name + ".lnk") });
             string[][] props = { new[] { "TargetPath", target }, new[] { "WorkingDirectory", root } };
-            foreach (string[] p in props) link.GetType().InvokeMember(p[0], System.Reflection.BindingFlags.SetProperty, null, link, new object[] { p[1] });
-            link.GetType().InvokeMember("Save", System.Reflection.BindingFlags.InvokeMethod, null, link, new object[0]);
+            foreach (string[] p in props) link.GetType().InvokeMember(p[0], BindingFlags.SetProperty, null, link, new object[] { p[1] });
+            link.GetType().InvokeMember("Save", BindingFlags.InvokeMethod, null, link, new object[0]);
         }
         finally
         {
